@@ -273,8 +273,10 @@ public partial class OverlayWindow : Window
 
     private void ClampToWorkArea()
     {
-        var centerPoint = new System.Drawing.Point((int)(Left + Width / 2), (int)(Top + Height / 2));
-        var area = System.Windows.Forms.Screen.FromPoint(centerPoint).WorkingArea;
+        var dpi = VisualTreeHelper.GetDpi(this);
+        var centerPoint = new System.Drawing.Point((int)((Left + Width / 2) * dpi.DpiScaleX), (int)((Top + Height / 2) * dpi.DpiScaleY));
+        var pixelArea = System.Windows.Forms.Screen.FromPoint(centerPoint).WorkingArea;
+        var area = new Rect(pixelArea.Left / dpi.DpiScaleX, pixelArea.Top / dpi.DpiScaleY, pixelArea.Width / dpi.DpiScaleX, pixelArea.Height / dpi.DpiScaleY);
 
         if (Left < area.Left) Left = area.Left;
         if (Top < area.Top) Top = area.Top;

@@ -18,7 +18,14 @@ public static class SettingsService
         if (!File.Exists(SettingsPath))
             return new AppSettings();
 
-        return JsonSerializer.Deserialize<AppSettings>(File.ReadAllText(SettingsPath)) ?? new AppSettings();
+        try
+        {
+            return JsonSerializer.Deserialize<AppSettings>(File.ReadAllText(SettingsPath)) ?? new AppSettings();
+        }
+        catch (JsonException)
+        {
+            return new AppSettings();
+        }
     }
 
     public static void Save(AppSettings settings)
